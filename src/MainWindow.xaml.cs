@@ -1,0 +1,215 @@
+using System;
+using System.Collections.Generic;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Documents;
+using System.Windows.Input;
+using System.Windows.Media.Imaging;
+using HttpRequestKG;
+using System.Web;
+using System.Windows.Media.Animation;
+using System.Web.Script.Serialization;
+using Newtonsoft.Json;
+
+namespace KuGouDownload
+{
+    /// <summary>
+    /// MainWindow.xaml 的交互逻辑
+    /// </summary>
+    public partial class MainWindow : Window
+    {
+        /// <summary>
+        /// Rows bound to the grid; the same instance is cleared and refilled on each search.
+        /// </summary>
+        private List<Product> lists = new List<Product>();
+        //传送需要下载文件名和hash值
+        private List<string> SongListTeam = new List<string>();
+
+        public MainWindow()
+        {
+            InitializeComponent();
+            // Hides the hash column; each row still keeps its hash for the download.
+            SongList.Columns[2].Visibility = Visibility.Collapsed;
+        }
+
+        private void Window_MouseDown(object sender, MouseButtonEventArgs e)
+        {
+            //左键按下并且移动时窗体可随鼠标移动
+            if (e.LeftButton == MouseButtonState.Pressed)
+            {
+                // DragMove throws unless the left button is down, hence the check.
+                this.DragMove();
+            }
+        }
+
+        //加载树叶及云的动画
+        private void Window_Loaded(object sender, RoutedEventArgs e)
+        {
+            //树叶动画
+            Storyboard sb = this.Resources["leafLeave"] as Storyboard;
+            // Both storyboards repeat forever and reverse, so they are begun only once, on load.
+            sb.Begin();
+            //云动画
+            Storyboard sbCloud = this.Resources["cloudMove"] as Storyboard;
+            sbCloud.Begin();
+        }
+
+        //窗体关闭及最小化的动作
+        private void Image_MouseEnter(object sender, MouseEventArgs e)
+        {
+            Image img = sender as Image;
+            // Any tag other than "close" is treated as the minimise button.
+            if (img.Tag.ToString() == "close")
+            {
+                Uri uri2 = new Uri("images/close1.png", UriKind.Relative);
+                BitmapImage bi3 = new BitmapImage(uri2);
+                img.Source = bi3;
+            }
+            else
+            {
+                Uri uri2 = new Uri("images/mini1.png", UriKind.Relative);
+                BitmapImage bi3 = new BitmapImage(uri2);
+                img.Source = bi3;
+            }
+        }
+
+        private void Image_MouseLeave(object sender, MouseEventArgs e)
+        {
+            Image img = sender as Image;
+            if (img.Tag.ToString() == "close")
+            {
+                Uri uri = new Uri("images/close0.png", UriKind.Relative);
+                BitmapImage bi2 = new BitmapImage(uri);
+                img.Source = bi2;
+            }
+
+            else
+            {
+                Uri uri = new Uri("images/mini0.png", UriKind.Relative);
+                BitmapImage bi2 = new BitmapImage(uri);
+                img.Source = bi2;
+            }
+        }
+        private void Image_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        {
+            Image img = sender as Image;
+            if (img.Tag.ToString() == "close")
+            {
+                this.Close();
+            }
+            else
+            {
+                this.WindowState = WindowState.Minimized;
+            }
+        }
+
+        //下载选中的文件
+        private void BtnDownLoad_Click(object sender, RoutedEventArgs e)
+        {
+            object sd = SongList.SelectedItem;
+            Product searchlist = sd as Product;
+            // With no selected row the click does nothing.
+            if (searchlist == null)
+            {
+                return;
+            }
+
+            //获取传值的hash值：
+            string dt1 = searchlist.hash.ToString();
+            // Hash and name reach the download window through globalvariable, so they are set
+            // before it is created.
+            globalvariable.selectHash = dt1;
+
+            //获取选中的文件名称
+            dt1 = searchlist.filename.ToString();
+            globalvariable.selectSongName = dt1;
+            try
+            {
+                Window1 window1 = new Window1();
+                window1.Show();
+            }
+            catch (Exception ee)
+            {
+                MessageBox.Show(ee.ToString());
+            }
+        }
+
+
+        //查询歌曲     
+        private void BtnSearch_Click(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                HttpRequestKG.HttpContext http = new HttpRequestKG.HttpContext();
+                // Requests the first page, with at most 80 matches.
+                string ret = "http://songsearch.kugou.com/song_search_v2?keyword=" + Txtsearch.Text + "&page=1&pagesize=80&filter=0&bitrate=0&isfuzzy=0&tag=em&inputtype=2&platform=PcFilter&userid=0&clientver=8063&iscorrection=3";
+
+                string aa = http.SendGet(ret, "responseText", "", false, null);
+                // Matched keyword parts come wrapped in em tags; the closing tag arrives
+                // JSON-escaped as <\/em>, hence the backslash.
+                aa = aa.Replace("<em>", "").Replace("<\\/em>", "");
+
+                var json = new JavaScriptSerializer();
+                // JavaScriptSerializer ignores the JsonProperty attributes and maps keys by
+                // property name.
+                datalist st = json.Deserialize<datalist>(aa);
+
+                lists.Clear();
+                for (int i = 0; i < st.data.lists.Count; i++)
+                {
+                    Product xmlshow = new Product();
+                    xmlshow.hash = st.data.lists[i].FileHash.ToString();
+                    xmlshow.duration = getTimeS(Convert.ToInt32(st.data.lists[i].Duration.ToString()));
+                    xmlshow.filename = st.data.lists[i].filename.ToString();
+                    lists.Add(xmlshow);
+                }
+                SongList.AutoGenerateColumns = false;
+                // ItemsSource is reset to null first because the list is the same object each
+                // time, which forces the grid to rebind.
+                SongList.ItemsSource = null;
+                SongList.ItemsSource = lists;
+            }
+            catch
+            {
+                // Every failure, such as a missing data field or a non-numeric duration, ends here
+                // with this one message.
+                MessageBox.Show("连接网络超时,请重试");
+            }
+        }
+
+
+        //对时间进行转化，获取到的默认时间为单位秒，需要转换为时分秒
+        public string getTimeS(int s)
+        {
+            // Seconds are normalised: 245 gives 00:04:05.
+            TimeSpan ts = new TimeSpan(0, 0, s);
+            string text = ts.Hours.ToString("00") + ":" + ts.Minutes.ToString("00") + ":" + ts.Seconds.ToString("00");
+            // A zero hour part is dropped, so 00:04:05 becomes 04:05, while 01:04:05 stays.
+            if (text.Substring(1, 2) == "0:")
+            {
+                text = text.Substring(3);
+            }
+            return text;
+        }
+
+        private void BtnSearch_MouseEnter(object sender, MouseEventArgs e)
+        {
+            BtnSearch.Background = SystemColors.ControlDarkBrush;
+        }
+
+        private void BtnSearch_MouseLeave(object sender, MouseEventArgs e)
+        {
+            BtnSearch.Background = SystemColors.ControlBrush;
+        }
+
+        private void BtnDownLoad_MouseEnter(object sender, MouseEventArgs e)
+        {
+            BtnDownLoad.Background = SystemColors.ControlDarkBrush;
+        }
+
+        private void BtnDownLoad_MouseLeave(object sender, MouseEventArgs e)
+        {
+            BtnDownLoad.Background = SystemColors.ControlBrush;
+        }
+    }
+}
