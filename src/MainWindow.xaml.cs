@@ -185,7 +185,7 @@ namespace KuGouDownload
             TimeSpan ts = new TimeSpan(0, 0, s);
             string text = ts.Hours.ToString("00") + ":" + ts.Minutes.ToString("00") + ":" + ts.Seconds.ToString("00");
             // A zero hour part is dropped, so 00:04:05 becomes 04:05, while 01:04:05 stays.
-            if (text.Substring(1, 2) == "0:")
+            if (text.Substring(0, 3) == "00:")
             {
                 text = text.Substring(3);
             }

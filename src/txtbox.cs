@@ -35,4 +35,25 @@ namespace KuGouDownload
         [JsonProperty("lists")]
         public List<SearchSongList> lists { get; set; }
     }
+
+    /// <summary>
+    /// One row of the grid; the columns bind to these names.
+    /// </summary>
+    public class Product
+    {
+        public string hash { get; set; }
+
+        public string duration { get; set; }
+
+        public string filename { get; set; }
+    }
+
+    /// <summary>
+    /// Reply of the play info request; url is the song file's address.
+    /// </summary>
+    public class playinfo
+    {
+        [JsonProperty("url")]
+        public string url { get; set; }
+    }
 }
