@@ -101,13 +101,14 @@ namespace Stubs
             {
                 return Json(new { status = 1, data = new { lists = Search(query["keyword"], int.Parse(query["page"]), int.Parse(query["pagesize"])) } });
             }
-            Song song = Songs.FirstOrDefault(s => s.Hash == (path == "/app/i/getSongInfo.php" ? query["hash"] : path.Replace("/file/", "")));
             if (path == "/app/i/getSongInfo.php" && query["cmd"] == "playInfo")
             {
+                Song song = Songs.FirstOrDefault(s => s.Hash == query["hash"]);
                 return song == null ? Json(new { status = 0, url = "" })
                     : Json(new { status = 1, url = "http://" + request.LocalEndPoint + "/file/" + song.Hash, fileName = song.Name });
             }
-            return path.StartsWith("/file/") && song != null ? song.Data : null;
+            Song file = Songs.FirstOrDefault(s => "/file/" + s.Hash == path);
+            return file == null ? null : file.Data;
         }
 
         // Songs whose name holds the keyword, case ignored, with the matched part in em tags.
