@@ -142,7 +142,7 @@ namespace KuGouDownload
             {
                 HttpRequestKG.HttpContext http = new HttpRequestKG.HttpContext();
                 // Requests the first page, with at most 80 matches.
-                string ret = "http://songsearch.kugou.com/song_search_v2?keyword=" + Txtsearch.Text + "&page=1&pagesize=80&filter=0&bitrate=0&isfuzzy=0&tag=em&inputtype=2&platform=PcFilter&userid=0&clientver=8063&iscorrection=3";
+                string ret = "http://songsearch.kugou.com/song_search_v2?keyword=" + HttpUtility.UrlEncode(Txtsearch.Text) + "&page=1&pagesize=80&filter=0&bitrate=0&isfuzzy=0&tag=em&inputtype=2&platform=PcFilter&userid=0&clientver=8063&iscorrection=3";
 
                 string aa = http.SendGet(ret, "responseText", "", false, null);
                 // Matched keyword parts come wrapped in em tags; the closing tag arrives

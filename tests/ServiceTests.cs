@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Web;
 using System.Web.Script.Serialization;
 using KuGouDownload;
 using Newtonsoft.Json;
@@ -40,7 +41,7 @@ public class ServiceTests : IDisposable
     // As BtnSearch_Click reads the reply.
     private static datalist Search(string keyword)
     {
-        string ret = "http://songsearch.kugou.com/song_search_v2?keyword=" + keyword + "&page=1&pagesize=80&filter=0&bitrate=0&isfuzzy=0&tag=em&inputtype=2&platform=PcFilter&userid=0&clientver=8063&iscorrection=3";
+        string ret = "http://songsearch.kugou.com/song_search_v2?keyword=" + HttpUtility.UrlEncode(keyword) + "&page=1&pagesize=80&filter=0&bitrate=0&isfuzzy=0&tag=em&inputtype=2&platform=PcFilter&userid=0&clientver=8063&iscorrection=3";
         string aa = new HttpRequestKG.HttpContext().SendGet(ret, "responseText", "", false, null);
         aa = aa.Replace("<em>", "").Replace("<\\/em>", "");
         return new JavaScriptSerializer().Deserialize<datalist>(aa);
@@ -58,6 +59,9 @@ public class ServiceTests : IDisposable
         Assert.Equal("Moon River", st.data.lists[1].filename);
         Assert.Equal(service.Songs[1].Hash, st.data.lists[1].FileHash);
         Assert.Equal("163", st.data.lists[1].Duration);
+
+        // A plus sign in the keyword reaches the service as itself, not as a space.
+        Assert.Equal("1+1", Search("1+1").data.lists[0].filename);
     }
 
     [Fact]
