@@ -106,31 +106,28 @@ namespace KuGouDownload
         //下载选中的文件
         private void BtnDownLoad_Click(object sender, RoutedEventArgs e)
         {
-            object sd = SongList.SelectedItem;
-            Product searchlist = sd as Product;
+            Product song = SongList.SelectedItem as Product;
             // With no selected row the click does nothing.
-            if (searchlist == null)
+            if (song == null)
             {
                 return;
             }
 
             //获取传值的hash值：
-            string dt1 = searchlist.hash.ToString();
             // Hash and name reach the download window through globalvariable, so they are set
             // before it is created.
-            globalvariable.selectHash = dt1;
+            globalvariable.selectHash = song.hash;
 
             //获取选中的文件名称
-            dt1 = searchlist.filename.ToString();
-            globalvariable.selectSongName = dt1;
+            globalvariable.selectSongName = song.filename;
             try
             {
                 Window1 window1 = new Window1();
                 window1.Show();
             }
-            catch (Exception ee)
+            catch (Exception ex)
             {
-                MessageBox.Show(ee.ToString());
+                MessageBox.Show(ex.ToString());
             }
         }
 
