@@ -61,15 +61,11 @@ namespace KuGouDownload
             // Any tag other than "close" is treated as the minimise button.
             if (img.Tag.ToString() == "close")
             {
-                Uri uri2 = new Uri("images/close1.png", UriKind.Relative);
-                BitmapImage bi3 = new BitmapImage(uri2);
-                img.Source = bi3;
+                img.Source = new BitmapImage(new Uri("images/close1.png", UriKind.Relative));
             }
             else
             {
-                Uri uri2 = new Uri("images/mini1.png", UriKind.Relative);
-                BitmapImage bi3 = new BitmapImage(uri2);
-                img.Source = bi3;
+                img.Source = new BitmapImage(new Uri("images/mini1.png", UriKind.Relative));
             }
         }
 
@@ -78,16 +74,12 @@ namespace KuGouDownload
             Image img = sender as Image;
             if (img.Tag.ToString() == "close")
             {
-                Uri uri = new Uri("images/close0.png", UriKind.Relative);
-                BitmapImage bi2 = new BitmapImage(uri);
-                img.Source = bi2;
+                img.Source = new BitmapImage(new Uri("images/close0.png", UriKind.Relative));
             }
 
             else
             {
-                Uri uri = new Uri("images/mini0.png", UriKind.Relative);
-                BitmapImage bi2 = new BitmapImage(uri);
-                img.Source = bi2;
+                img.Source = new BitmapImage(new Uri("images/mini0.png", UriKind.Relative));
             }
         }
         private void Image_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
