@@ -131,26 +131,26 @@ namespace KuGouDownload
             {
                 HttpRequestKG.HttpContext http = new HttpRequestKG.HttpContext();
                 // Requests the first page, with at most 80 matches.
-                string ret = "http://songsearch.kugou.com/song_search_v2?keyword=" + HttpUtility.UrlEncode(Txtsearch.Text) + "&page=1&pagesize=80&filter=0&bitrate=0&isfuzzy=0&tag=em&inputtype=2&platform=PcFilter&userid=0&clientver=8063&iscorrection=3";
+                string url = "http://songsearch.kugou.com/song_search_v2?keyword=" + HttpUtility.UrlEncode(Txtsearch.Text) + "&page=1&pagesize=80&filter=0&bitrate=0&isfuzzy=0&tag=em&inputtype=2&platform=PcFilter&userid=0&clientver=8063&iscorrection=3";
 
-                string aa = http.SendGet(ret, "responseText", "", false, null);
+                string reply = http.SendGet(url, "responseText", "", false, null);
                 // Matched keyword parts come wrapped in em tags; the closing tag arrives
                 // JSON-escaped as <\/em>, hence the backslash.
-                aa = aa.Replace("<em>", "").Replace("<\\/em>", "");
+                reply = reply.Replace("<em>", "").Replace("<\\/em>", "");
 
                 var json = new JavaScriptSerializer();
                 // JavaScriptSerializer ignores the JsonProperty attributes and maps keys by
                 // property name.
-                datalist st = json.Deserialize<datalist>(aa);
+                datalist result = json.Deserialize<datalist>(reply);
 
                 lists.Clear();
-                for (int i = 0; i < st.data.lists.Count; i++)
+                for (int i = 0; i < result.data.lists.Count; i++)
                 {
-                    Product xmlshow = new Product();
-                    xmlshow.hash = st.data.lists[i].FileHash.ToString();
-                    xmlshow.duration = getTimeS(Convert.ToInt32(st.data.lists[i].Duration.ToString()));
-                    xmlshow.filename = st.data.lists[i].filename.ToString();
-                    lists.Add(xmlshow);
+                    Product row = new Product();
+                    row.hash = result.data.lists[i].FileHash.ToString();
+                    row.duration = getTimeS(Convert.ToInt32(result.data.lists[i].Duration.ToString()));
+                    row.filename = result.data.lists[i].filename.ToString();
+                    lists.Add(row);
                 }
                 SongList.AutoGenerateColumns = false;
                 // ItemsSource is reset to null first because the list is the same object each

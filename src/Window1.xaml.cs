@@ -20,9 +20,9 @@ namespace KuGouDownload
             {
                 //按hash值获取歌曲文件的地址
                 HttpRequestKG.HttpContext http = new HttpRequestKG.HttpContext();
-                string ret = "http://m.kugou.com/app/i/getSongInfo.php?cmd=playInfo&hash=" + globalvariable.selectHash;
-                string aa = http.SendGet(ret, "responseText", "", false, null);
-                playinfo info = JsonConvert.DeserializeObject<playinfo>(aa);
+                string url = "http://m.kugou.com/app/i/getSongInfo.php?cmd=playInfo&hash=" + globalvariable.selectHash;
+                string reply = http.SendGet(url, "responseText", "", false, null);
+                playinfo info = JsonConvert.DeserializeObject<playinfo>(reply);
                 if (string.IsNullOrEmpty(info.url))
                 {
                     MessageBox.Show("下载失败,请重试");

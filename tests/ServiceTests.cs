@@ -41,24 +41,24 @@ public class ServiceTests : IDisposable
     // As BtnSearch_Click reads the reply.
     private static datalist Search(string keyword)
     {
-        string ret = "http://songsearch.kugou.com/song_search_v2?keyword=" + HttpUtility.UrlEncode(keyword) + "&page=1&pagesize=80&filter=0&bitrate=0&isfuzzy=0&tag=em&inputtype=2&platform=PcFilter&userid=0&clientver=8063&iscorrection=3";
-        string aa = new HttpRequestKG.HttpContext().SendGet(ret, "responseText", "", false, null);
-        aa = aa.Replace("<em>", "").Replace("<\\/em>", "");
-        return new JavaScriptSerializer().Deserialize<datalist>(aa);
+        string url = "http://songsearch.kugou.com/song_search_v2?keyword=" + HttpUtility.UrlEncode(keyword) + "&page=1&pagesize=80&filter=0&bitrate=0&isfuzzy=0&tag=em&inputtype=2&platform=PcFilter&userid=0&clientver=8063&iscorrection=3";
+        string reply = new HttpRequestKG.HttpContext().SendGet(url, "responseText", "", false, null);
+        reply = reply.Replace("<em>", "").Replace("<\\/em>", "");
+        return new JavaScriptSerializer().Deserialize<datalist>(reply);
     }
 
     [Fact]
     public void SearchFindsEverySongWithTheKeyword()
     {
-        datalist st = Search("moon");
+        datalist result = Search("moon");
 
-        Assert.Equal(2, st.data.lists.Count);
-        Assert.Equal("Blue Moon", st.data.lists[0].filename);
-        Assert.Equal(service.Songs[0].Hash, st.data.lists[0].FileHash);
-        Assert.Equal("245", st.data.lists[0].Duration);
-        Assert.Equal("Moon River", st.data.lists[1].filename);
-        Assert.Equal(service.Songs[1].Hash, st.data.lists[1].FileHash);
-        Assert.Equal("163", st.data.lists[1].Duration);
+        Assert.Equal(2, result.data.lists.Count);
+        Assert.Equal("Blue Moon", result.data.lists[0].filename);
+        Assert.Equal(service.Songs[0].Hash, result.data.lists[0].FileHash);
+        Assert.Equal("245", result.data.lists[0].Duration);
+        Assert.Equal("Moon River", result.data.lists[1].filename);
+        Assert.Equal(service.Songs[1].Hash, result.data.lists[1].FileHash);
+        Assert.Equal("163", result.data.lists[1].Duration);
 
         // A plus sign in the keyword reaches the service as itself, not as a space.
         Assert.Equal("1+1", Search("1+1").data.lists[0].filename);
@@ -76,9 +76,9 @@ public class ServiceTests : IDisposable
     public void DownloadFetchesTheSelectedSongsFile()
     {
         string hash = Search("yesterday").data.lists[0].FileHash;
-        string aa = new HttpRequestKG.HttpContext().SendGet("http://m.kugou.com/app/i/getSongInfo.php?cmd=playInfo&hash=" + hash, "responseText", "", false, null);
+        string reply = new HttpRequestKG.HttpContext().SendGet("http://m.kugou.com/app/i/getSongInfo.php?cmd=playInfo&hash=" + hash, "responseText", "", false, null);
         string path = Path.GetTempFileName();
-        new WebClient().DownloadFile(JsonConvert.DeserializeObject<playinfo>(aa).url, path);
+        new WebClient().DownloadFile(JsonConvert.DeserializeObject<playinfo>(reply).url, path);
 
         Assert.Equal(File.ReadAllBytes(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "songs", "yesterday.mp3")), File.ReadAllBytes(path));
         File.Delete(path);
